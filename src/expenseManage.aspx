@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true"  Src="expense.aspx.cs" Inherits="ExpanseManage" %>
+<%@ Import Namespace="MySql.Data.MySqlClient" %>
+<%@ Import Namespace="System" %>
+<%@ Import Namespace="System.Data.Common" %>
+<%@ Import Namespace="System.Data" %>
+<%@ Import Namespace="System.Text" %>
+<html>
+<head runat="server">
+    <title>Expense</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:DropDownList ID="ddlShop" runat="server" />
+        <asp:DropDownList ID="ddlExpenseCat" runat="server" />
+        <asp:DropDownList ID="ddlDay" runat="server" />
+        <asp:DropDownList ID="ddlMonth" runat="server" />
+        <asp:DropDownList ID="ddlYear" runat="server" />
+        <div id="expenseTable" runat="server"></div>
+    </form>
+</body>
+</html>
