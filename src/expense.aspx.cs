@@ -65,6 +65,7 @@ public partial class ExpanseManage : System.Web.UI.Page
     protected void ddlShop_OnChange(Object sender, EventArgs e)
     {
         BindExpenseCat();
+        GenExpenseHtmlTable();
     }
 
     protected void ddlExpenseCat_Onchange(Object sender, EventArgs e)

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true"  Src="expense.aspx.cs" Inherits="ExpanseManage" %>
+<%@ Page Language="C#" AutoEventWireup="true"  CodeFile="expense.aspx.cs" Inherits="ExpanseManage" %>
 <%@ Import Namespace="MySql.Data.MySqlClient" %>
 <%@ Import Namespace="System" %>
 <%@ Import Namespace="System.Data.Common" %>
@@ -10,11 +10,11 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <asp:DropDownList ID="ddlShop" runat="server" />
-        <asp:DropDownList ID="ddlExpenseCat" runat="server" />
+        <asp:DropDownList ID="ddlShop" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlShop_OnChange" />
+        <asp:DropDownList ID="ddlExpenseCat" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlExpenseCat_Onchange" />
         <asp:DropDownList ID="ddlDay" runat="server" />
-        <asp:DropDownList ID="ddlMonth" runat="server" />
-        <asp:DropDownList ID="ddlYear" runat="server" />
+        <asp:DropDownList ID="ddlMonth" runat="server" AutoPostBack="true" />
+        <asp:DropDownList ID="ddlYear" runat="server" AutoPostBack="true" />
         <div id="expenseTable" runat="server"></div>
     </form>
 </body>
