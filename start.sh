@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the expense page: MariaDB (if not running), database pos, the build, fastcgi-mono-server4 and nginx.
-# Logs and pids go to .run/; stop with: kill $(cat .run/*.pid)
+# Logs and pids go to .run/; stop with: kill $(cat .run/*.pid) && rm -f .run/*.pid
 set -eu
 cd "$(dirname "$0")"
 mkdir -p .run
