@@ -99,7 +99,7 @@ public partial class ExpanseManage : System.Web.UI.Page
             for (int i = 0; i < dtCat.Rows.Count; i++)
             {
                 int colspan = CountExpenseData(Convert.ToInt32(dtCat.Rows[i]["ExpenseCategoryID"]));
-                sb.Append("<th colspan=\"" + colspan + "\" class=\"smallTdHeader\">" + dtCat.Rows[i]["ExpenseCategoryName"] + "</th>");
+                sb.Append("<th colspan=\"" + colspan + "\" class=\"smallTdHeader\">" + HttpUtility.HtmlEncode(dtCat.Rows[i]["ExpenseCategoryName"].ToString()) + "</th>");
 
             }
             sb.Append("</tr>");
@@ -107,7 +107,7 @@ public partial class ExpanseManage : System.Web.UI.Page
             sb.Append("<tr>");
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                sb.AppendLine("<th class=\"smallTdHeader\">" + dt.Rows[i]["ExpenseName"] + " </th>");
+                sb.AppendLine("<th class=\"smallTdHeader\">" + HttpUtility.HtmlEncode(dt.Rows[i]["ExpenseName"].ToString()) + " </th>");
             }
             sb.Append("</tr>");
 
@@ -119,7 +119,7 @@ public partial class ExpanseManage : System.Web.UI.Page
             sb.Append("<th class=\"smallTdHeader\" style=\"width:10%;\">Shop</th>");
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                sb.AppendLine("<th class=\"smallTdHeader\">" + dt.Rows[i]["ExpenseName"] + " </th>");
+                sb.AppendLine("<th class=\"smallTdHeader\">" + HttpUtility.HtmlEncode(dt.Rows[i]["ExpenseName"].ToString()) + " </th>");
             }
             sb.Append("</tr>");
         }
@@ -128,7 +128,7 @@ public partial class ExpanseManage : System.Web.UI.Page
         for(int i=0;i<shopTable.Rows.Count;i++)
         {
             sb.Append("<tr class=\"data\" id=\"shop_"+i+"\">");
-            sb.Append("<td class=\"smalltext\">" + shopTable.Rows[i]["ProductLevelName"] + "</td>");
+            sb.Append("<td class=\"smalltext\">" + HttpUtility.HtmlEncode(shopTable.Rows[i]["ProductLevelName"].ToString()) + "</td>");
             for (int j = 0; j < dt.Rows.Count; j++)
             {
                 amt = GetExpenseAmount(shopTable.Rows[i]["ProductLevelID"].ToString(), dt.Rows[j]["ExpenseDataID"].ToString());

@@ -56,13 +56,13 @@ public class ExpensePageTests
     }
 
     [Theory]
-    [InlineData("1", "Central 1,234.50 0.00 0.00;Harbour 0.00 0.00 300.00")]
-    [InlineData("2", "Central 1234.5 0.0 0.0;Harbour 0.0 0.0 300.0")]
+    [InlineData("1", "Central 1,234.50 0.00 0.00;Harbour &amp; Pier 0.00 0.00 300.00")]
+    [InlineData("2", "Central 1234.5 0.0 0.0;Harbour &amp; Pier 0.0 0.0 300.0")]
     public void GridShowsThisMonthForTheRolesShopsInTheLanguagesFormat(string lang, string grid)
     {
         string html = SignIn("1", lang);
-        Assert.Contains("<th colspan=\"2\" class=\"smallTdHeader\">Utility</th><th colspan=\"1\" class=\"smallTdHeader\">Staff</th>", html);
-        Assert.Contains(">Water </th>\n<th class=\"smallTdHeader\">Power </th>\n<th class=\"smallTdHeader\">Wages </th>", html);
+        Assert.Contains("<th colspan=\"2\" class=\"smallTdHeader\">Utility</th><th colspan=\"1\" class=\"smallTdHeader\">Staff &amp; Pay</th>", html);
+        Assert.Contains(">Water </th>\n<th class=\"smallTdHeader\">Gas &amp; Power </th>\n<th class=\"smallTdHeader\">Wages </th>", html);
         Assert.DoesNotContain("Bonus", html);
         Assert.Equal(grid, Grid(html));
     }
@@ -73,7 +73,7 @@ public class ExpensePageTests
         string html = Choose(SignIn("1", "1"), "ddlExpenseCat", "2");
         Assert.DoesNotContain("colspan", html);
         Assert.DoesNotContain("Water", html);
-        Assert.Equal("Central 0.00;Harbour 300.00", Grid(html));
+        Assert.Equal("Central 0.00;Harbour &amp; Pier 300.00", Grid(html));
     }
 
     [Fact]
@@ -89,7 +89,7 @@ public class ExpensePageTests
     public void ChoosingAnotherMonthShowsItsAmounts()
     {
         string html = Choose(SignIn("1", "1"), "ddlMonth", NextMonth);
-        Assert.Equal("Central 0.00 0.00 0.00;Harbour 0.00 55.00 0.00", Grid(html));
+        Assert.Equal("Central 0.00 0.00 0.00;Harbour &amp; Pier 0.00 55.00 0.00", Grid(html));
     }
 
     [Fact]
@@ -99,6 +99,7 @@ public class ExpensePageTests
         string year = DateTime.Now.Year.ToString();
         string html = client.GetStringAsync(Page + "?act=refresh&shopId=2&expCatId=1&expMonth=" + NextMonth + "&expYear=" + year).Result;
         Assert.Equal("2 1 " + NextMonth + " " + year, Selected(html, "ddlShop") + " " + Selected(html, "ddlExpenseCat") + " " + Selected(html, "ddlMonth") + " " + Selected(html, "ddlYear"));
-        Assert.Equal("Harbour 0.00 55.00", Grid(html));
+        Assert.Contains(">Gas &amp; Power </th>", html);
+        Assert.Equal("Harbour &amp; Pier 0.00 55.00", Grid(html));
     }
 }
