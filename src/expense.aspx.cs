@@ -247,7 +247,7 @@ public partial class ExpanseManage : System.Web.UI.Page
     {
         DataTable dt=new DataTable();
         string sql;
-        int staffRole = -999;
+        int allShops = -999;
 
         if (ddlShop.SelectedValue != "0")
         {
@@ -257,7 +257,7 @@ public partial class ExpanseManage : System.Web.UI.Page
         }
         else {
             BackOfficeClass.Configuration.CCategory clsCategory = new BackOfficeClass.Configuration.CCategory();
-            dt = clsCategory.GetProductLevelAccess(staffRole, Convert.ToInt32(this.Session["StaffRole"]), conn);
+            dt = clsCategory.GetProductLevelAccess(allShops, Convert.ToInt32(this.Session["StaffRole"]), conn);
         
         }
         return dt;
